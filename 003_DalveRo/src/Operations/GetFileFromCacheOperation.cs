@@ -1,0 +1,40 @@
+using System;
+
+namespace DalveRo.Operations
+{
+    public sealed class GetFileFromCacheOperation : ProgressOperation
+    {
+        private GetFileFromCacheOperationDelegate fOp;
+        private GetFileFromCacheOperationParams fOpArgs;
+        public GetFileFromCacheOperation(GetFileFromCacheOperationDelegate op, GetFileFromCacheOperationParams args)
+        {
+            this.fOp = op;
+            this.fOpArgs = args;
+        }
+
+        /// <summary>
+        /// Starts the delegate asynchronously and returns at once; completion is signalled through
+        /// the monitor, and a null delegate never completes it.
+        /// </summary>
+        public override void doWork(IOperationMonitor monitor)
+        {
+            if (fOp != null)
+            {
+                this.Monitor = monitor;
+                this.fOp.BeginInvoke(fOpArgs.Id, fOpArgs.OpenForEdit
+                    , fOpArgs.GetLatest, monitor
+                    , new AsyncCallback(finishOperation), null);
+            }
+        }
+
+        private void finishOperation(System.IAsyncResult ar)
+        {
+            // Runs on a thread-pool thread; an exception from EndInvoke skips complete(), leaving
+            // Succeeded already true.
+            Module.log("GetFileFromCacheOperation.finishOperation");
+            this.Succeeded = true;
+            this.Result = fOp.EndInvoke(ar);
+            this.Monitor.complete();
+        }
+    }
+}
