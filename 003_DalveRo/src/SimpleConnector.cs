@@ -7,7 +7,6 @@ using System.IO;
 using System.Xml;
 using System.Collections;
 using DalveRo.UI.Dialogs;
-using DalveRo.UI.Web;
 using System.Reflection;
 using DalveRo.Operations;
 using DalveRo.UI;

@@ -1,4 +1,3 @@
-using DalveRo.Commons.Operations;
 
 namespace DalveRo
 {

@@ -309,8 +309,6 @@ namespace DalveRo.Search
                         xmlTextWriter.WriteAttributeString("start-folder", bq.StartFolder);
                         xmlTextWriter.WriteStartElement("custom-criteria");
                         xmlTextWriter.WriteAttributeString("operator", bq.CustromCriteriaOperator.ToString().ToLower());
-                        xmlTextWriter.WriteStartElement("dita-document-title");
-                        xmlTextWriter.WriteEndElement();
                         xmlTextWriter.WriteStartElement("created-date");
                         xmlTextWriter.WriteAttributeString("operator", bq.CreatedDateOperator.ToString().ToLower());
                         // ToShortDateString drops the time of day and uses the current culture, so

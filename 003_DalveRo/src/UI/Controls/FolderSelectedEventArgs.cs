@@ -1,6 +1,5 @@
 using System;
 
-using DalveRo.Commons.Operations;
 
 namespace DalveRo.UI.Controls
 {
