@@ -655,6 +655,8 @@ namespace DalveRo {
         string batchSize = String.IsNullOrEmpty(Module.Instance.ListBatchSize) ? "1000" : Module.Instance.ListBatchSize;
         Module.log("SPWebServices.searchListItems: batch size=" + batchSize);
 
+        // Every later page repeats the Folder and Scope of the first.
+        options = queryOptions.InnerXml;
         XmlNode nextPageInfoNode = null;
         int batchNum = 0;
         // Requests pages until a response has no ListItemCollectionPositionNext, adding the rows
@@ -1690,7 +1692,7 @@ namespace DalveRo {
                 string[] metaInfoLines = attrValue.Split(new string[] { "\r\n" }, StringSplitOptions.None);
                 foreach (string metaInfoLine in metaInfoLines) {
                   string[] metaInfoParts = metaInfoLine.Split('|');
-                  if (metaInfoParts[0] == "vti_author:SR" && metaInfoParts.Length > 0) {
+                  if (metaInfoParts[0] == "vti_author:SR" && metaInfoParts.Length > 1) {
                     fetchInfo.CreatedBy = metaInfoParts[1];
                   }
                 }
