@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using DalveRo.Search;
 
 namespace DalveRo.Tests
@@ -14,6 +15,7 @@ namespace DalveRo.Tests
         }
 
         public string UserName { get; set; }
+        public Dictionary<string, string> Versions = new Dictionary<string, string>();
         public string RepositoryUrl { get; private set; }
 
         public string configure(string privateData, string url, object objectFactory) { throw new NotSupportedException(); }
@@ -25,8 +27,12 @@ namespace DalveRo.Tests
         public void logoff() { throw new NotSupportedException(); }
         public bool isLoggedIn(string urn) { throw new NotSupportedException(); }
         public bool ensureLoggedIn(string urn) { throw new NotSupportedException(); }
-        public string convertIdToLatest(string versionSpecificId) { throw new NotSupportedException(); }
-        public int getIdType(string versionSpecificId) { throw new NotSupportedException(); }
+        /// <summary>
+        /// An id with "?version=" names one version of a document (type 1); the rest is its latest
+        /// id.
+        /// </summary>
+        public string convertIdToLatest(string versionSpecificId) { return versionSpecificId.Split('?')[0]; }
+        public int getIdType(string versionSpecificId) { return versionSpecificId.Contains("?version=") ? 1 : 0; }
         public bool isLatestId(string versionSpecificId) { throw new NotSupportedException(); }
         public string getLatestSpecificId(string latestId) { throw new NotSupportedException(); }
         public bool canReadFolder(string folderId) { throw new NotSupportedException(); }
@@ -47,7 +53,7 @@ namespace DalveRo.Tests
         public void doUndoCheckOut(string id) { throw new NotSupportedException(); }
         public string import(string folderId, string localFileName, string contentName, string itemClassName) { throw new NotSupportedException(); }
         public FetchInfo doFetch(string urn) { throw new NotSupportedException(); }
-        public FetchInfo doFetch2(string urn, bool withContent) { throw new NotSupportedException(); }
+        public FetchInfo doFetch2(string urn, bool withContent) { return new FetchInfo { VersionId = Versions[convertIdToLatest(urn)] }; }
         public RepositoryNodeList getRepositoryList() { throw new NotSupportedException(); }
         public RepositoryNodeList getFolders(string folderId) { throw new NotSupportedException(); }
         public RepositoryNodeList getFiles(string folderId, object listOfRoles) { throw new NotSupportedException(); }

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using DalveRo.UI.Controls;
+
 namespace DalveRo.Operations
 {
     public delegate ResourceInfo GetFileFromCacheOperationDelegate(string id, bool openForEdit, bool getLatest, IOperationMonitor monitor);
@@ -9,4 +12,8 @@ namespace DalveRo.Operations
     public delegate string CreateDocumentOperationDelegate(string templateId, string itemClassName, string folderId, string newFileName, IOperationMonitor monitor);
 
     public delegate void ConnectorCacheOperationDelegate(IOperationMonitor monitor);
+
+    public delegate void RepoFolderOperationDelegate(RepoFolder repoFolder, IOperationMonitor monitor);
+
+    public delegate void RepoFileListOperationDelegate(List<RepoFile> repoFiles, IOperationMonitor monitor);
 }

@@ -153,7 +153,7 @@ namespace DalveRo.UI.Controls
                 e.Handled = true;
                 // Enabled only for folders that are not subsites and have a parent, so the root is
                 // excluded.
-                e.CanExecute = rf.NodeType != Repository.RepositoryNodeType.Subsite && rf.Parent != null;
+                e.CanExecute = rf.NodeType != RepositoryNodeType.Subsite && rf.Parent != null;
             }
             catch (NullReferenceException ne)
             {
