@@ -16,4 +16,6 @@ namespace DalveRo.Operations
     public delegate void RepoFolderOperationDelegate(RepoFolder repoFolder, IOperationMonitor monitor);
 
     public delegate void RepoFileListOperationDelegate(List<RepoFile> repoFiles, IOperationMonitor monitor);
+
+    public delegate bool EIStartImportDelegate(IOperationMonitor monitor);
 }

@@ -252,7 +252,7 @@ namespace DalveRo.UI.Dialogs
 				// The shell file operation needs double-null-terminated strings: a '\0' is added
 				// here and the marshalled string adds the second one.
 				fileop.pFrom = Marshal.StringToHGlobalUni(filePath + '\0');
-				fileop.fFlags = (ushort)(Win32API.FileOpFlags.FOF_NOCONFIRMATION | Win32API.FileOpFlags.FOF_NOCONFIRMMKDIR); // silent overwrite all
+				fileop.fFlags = (ushort)(Win32API.FILEOP_FLAGS.FOF_NOCONFIRMATION | Win32API.FILEOP_FLAGS.FOF_NOCONFIRMMKDIR); // silent overwrite all
 				fileop.lpszProgressTitle = "";
 				fileop.fAnyOperationsAborted = 0;
 				fileop.hNameMappings = System.IntPtr.Zero;
