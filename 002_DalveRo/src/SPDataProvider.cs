@@ -1140,7 +1140,7 @@ namespace DalveRo
       RepositoryNodeList repoNodeColl = this.doGetFilesAndFolders(folderId, null, ConnectorItemType.Folder);
       foreach (RepositoryNode repoNode in repoNodeColl)
       {
-        if (repoNode.Name == folderName + '/' + folderName)
+        if (repoNode.Name == folderName)
         {
           return repoNode;
         }

@@ -3,7 +3,7 @@ namespace DalveRo
     /// <summary>
     /// Which children a folder listing returns.
     /// </summary>
-    internal enum ConnectorItemType
+    public enum ConnectorItemType
     {
         File,
         Folder,

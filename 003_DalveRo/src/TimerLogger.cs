@@ -7,7 +7,7 @@ namespace DalveRo
     /// Logs its message when created and the time elapsed since when disposed, so a using block
     /// around a call logs how long the call took.
     /// </summary>
-    internal sealed class TimerLogger : IDisposable
+    public sealed class TimerLogger : IDisposable
     {
         private string fMessage;
         private Stopwatch fStopwatch;
