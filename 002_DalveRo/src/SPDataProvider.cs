@@ -670,7 +670,7 @@ namespace DalveRo
 
     public bool canDeleteFolder(string folderId)
     {
-      if (!this.ensureLoggedIn(null))
+      if (!this.ensureLoggedIn(folderId))
         throw new ConnectorException("canDeleteFolder: not logged in");
       
       if (!isSpecialFolder(folderId))
