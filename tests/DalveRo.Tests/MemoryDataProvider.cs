@@ -94,8 +94,18 @@ namespace DalveRo.Tests
         public FetchInfo doFetch(string urn) { return new FetchInfo { Data = Content[urn] }; }
         public FetchInfo doFetch2(string urn, bool withContent) { return new FetchInfo { VersionId = Versions[convertIdToLatest(urn)] }; }
         public RepositoryNodeList getRepositoryList() { throw new NotSupportedException(); }
-        public RepositoryNodeList getFolders(string folderId) { throw new NotSupportedException(); }
-        public RepositoryNodeList getFiles(string folderId, object listOfRoles) { throw new NotSupportedException(); }
+        public RepositoryNodeList getFolders(string folderId) { return select(folderId, false); }
+        public RepositoryNodeList getFiles(string folderId, object listOfRoles) { return select(folderId, true); }
+
+        private RepositoryNodeList select(string folderId, bool files)
+        {
+            RepositoryNodeList selected = new RepositoryNodeList();
+            foreach (RepositoryNode node in Children[folderId])
+            {
+                if ((node is RepositoryFile) == files) selected.add(node);
+            }
+            return selected;
+        }
         public RepositoryNodeList getFilesAndFolders(string folderId, object listOfRoles) { return Children[folderId]; }
         public bool getRepoNodeFromPath(string path, bool isDocument, object listOfRoles, ref RepositoryNode targetRepoNode) { throw new NotSupportedException(); }
         public string[] getItemClassNames(string urn, string contentType) { throw new NotSupportedException(); }

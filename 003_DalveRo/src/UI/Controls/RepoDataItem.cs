@@ -50,10 +50,7 @@ namespace DalveRo.UI.Controls
                 if (value != fIsExpanded)
                 {
                     fIsExpanded = value;
-                    if (value)
-                    {
-                        onExpanded();
-                    }
+                    onExpandedChanged();
                     OnPropertyChanged("IsExpanded");
                 }
                 if (value && fParent != null)
@@ -84,9 +81,9 @@ namespace DalveRo.UI.Controls
         #endregion
 
         /// <summary>
-        /// Called when the item is expanded, before the change is announced.
+        /// Called when the item is expanded or collapsed, before the change is announced.
         /// </summary>
-        protected virtual void onExpanded()
+        protected virtual void onExpandedChanged()
         {
         }
 

@@ -68,9 +68,9 @@ namespace DalveRo.UI.Controls
 
         #region Loading
 
-        protected override void onExpanded()
+        protected override void onExpandedChanged()
         {
-            if (!fChildrenLoaded)
+            if (IsExpanded && !fChildrenLoaded)
             {
                 fChildren.Clear();
                 foreach (RepositoryNode node in Module.Instance.DataProvider.getFolders(Id))
