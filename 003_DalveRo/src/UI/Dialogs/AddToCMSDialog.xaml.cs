@@ -32,19 +32,6 @@ namespace DalveRo.UI.Dialogs
             this.repoView.TreeContextMenu.Visibility = Visibility.Collapsed;
         }
 
-        /// <summary>
-        /// The folder's path in the repository tree, such as "/SharePoint/Docs/specs".
-        /// </summary>
-        private static string getRepoPath(RepoFolder folder)
-        {
-            string path = string.Empty;
-            for (RepoFolder drf = folder; drf != null; drf = (RepoFolder)drf.Parent)
-            {
-                path = "/" + drf.Name + path;
-            }
-            return path;
-        }
-
         private void btSourceFolder_Click(object sender, RoutedEventArgs e)
         {
             using (System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog())
@@ -62,7 +49,7 @@ namespace DalveRo.UI.Dialogs
             e.Handled = true;
             RepoFolder repoFolder = repoView.SelectedFolderItem as RepoFolder;
             this.fCmsDestFolder = (repoFolder == null) ? string.Empty : repoFolder.Id;
-            this.cmsDestFolder.Text = getRepoPath(repoFolder);
+            this.cmsDestFolder.Text = repoView.SelectedFolderPath;
         }
 
         private void repoView_DoubleClickFileItem(object sender, RoutedEventArgs e)
@@ -92,7 +79,7 @@ namespace DalveRo.UI.Dialogs
             {
                 this.fResult = new RepositoryBrowserResult();
                 this.fResult.DocumentId = file.Id;
-                this.fResult.RepoPath = getRepoPath(repoView.SelectedFolderItem as RepoFolder) + "/" + file.Name;
+                this.fResult.RepoPath = repoView.SelectedFilePath;
                 this.DialogResult = true;
             }
         }
@@ -114,8 +101,7 @@ namespace DalveRo.UI.Dialogs
         {
             char separator = Path.DirectorySeparatorChar;
             DataSource fsSource = new FSSource(fsRootFolder.Text, separator, '#', '/');
-            DataSource cmsDestSource = new ICCESource(fCmsDestFolder, separator, '#', '/', ref fDataProvider, "",
-                getRepoPath(repoView.SelectedFolderItem as RepoFolder));
+            DataSource cmsDestSource = new ICCESource(fCmsDestFolder, separator, '#', '/', ref fDataProvider, "", repoView.SelectedFolderPath);
             EIManager eiManager = new EIManager(ref fsSource, ref cmsDestSource, fsFilter.Text, fsHrefSrcExt.Text, fsHrefAttrName.Text, false);
             EIOperation operation = new EIOperation(eiManager.doStartImport);
             new ProgressDialog(operation) { Owner = this }.ShowDialog();
