@@ -986,10 +986,12 @@ namespace DalveRo
       // Strip last component
       folderPath = folderPath.Substring(0, pfLastSlash);
       
-      // Strip potential leading "SharePoint" root component
+      // Strip potential leading "SharePoint" root component; the bare root is the root folder "/"
       string rootPath = "/SharePoint/";
       if (folderPath.StartsWith(rootPath))
         folderPath = folderPath.Substring(rootPath.Length);
+      else if (folderPath + "/" == rootPath)
+        folderPath = "/";
 
       invalidPathResolutionCache(folderPath);
       targetRepoNode = getRepositoryFolder(folderPath, currentUrn);
