@@ -20,6 +20,7 @@ namespace DalveRo.Tests
             Assert.Equal("../shared/terms.xml", relative.internalizeResourceId(Site + "/Docs/shared/terms.xml", Document));
             Assert.Equal(Site + "/Docs/shared/terms.xml", relative.convertDocResourceIDIntoResourceLocator("../shared/terms.xml", Document));
             Assert.Equal(Site + "/Docs/guide/img/a.png", relative.convertDocResourceIDIntoResourceLocator("img/a.png", Document));
+            Assert.Equal("http://elsewhere.org/a.xml", relative.convertDocResourceIDIntoResourceLocator("http://elsewhere.org/a.xml", Document));
         }
 
         [Fact]

@@ -21,11 +21,12 @@ namespace DalveRo.FileDirPath
         }
 
         /// <summary>
-        /// The file this path names from the directory; null when it climbs above the drive.
+        /// The file this path names from the directory; null when it climbs above the drive, or when
+        /// it carries a scheme or drive (a ':') and so is no relative path.
         /// </summary>
         public FilePathAbsolute GetAbsolutePathFrom(DirectoryPathAbsolute directory)
         {
-            if (directory.Segments == null)
+            if (directory.Segments == null || fPath.Contains(":"))
             {
                 return null;
             }
