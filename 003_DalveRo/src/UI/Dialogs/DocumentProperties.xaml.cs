@@ -47,6 +47,10 @@ namespace DalveRo.UI.Dialogs
                 this.lblCheckoutByValue.Text = fetchInfo.CheckoutBy;
             }
 
+            // The document's other properties fill the list; each item shows, and copies, as
+            // "[name, value]".
+            this.listDocumentProperties.ItemsSource = fetchInfo.DocumentProperties;
+
             // The DataContext is set to fetchInfo for any bindings in the XAML. The labels above
             // are filled directly.
             this.DataContext = fetchInfo;
