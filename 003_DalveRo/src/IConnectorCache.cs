@@ -16,7 +16,6 @@ namespace DalveRo
         ResourceInfo getFileById(String id, Boolean openForEdit, Boolean getLatest);
         Boolean canRecoverFromFilePath(String filePath);
         String getIdFromFilePath(String filePath);
-        void work(Boolean isOnline);
         Int32 getLockStatus(String id);
         void doCheckIn(String id);
         void doCheckOut(String id);

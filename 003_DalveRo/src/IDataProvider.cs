@@ -22,14 +22,11 @@ namespace DalveRo
         bool isInitialized();
         void shutdown();
 
-        bool login(string userName, string password, string optional);
         void logoff();
-        bool isLoggedIn(string urn);
         bool ensureLoggedIn(string urn);
 
         string convertIdToLatest(string versionSpecificId);
         int getIdType(string versionSpecificId);
-        bool isLatestId(string versionSpecificId);
         string getLatestSpecificId(string latestId);
 
         bool canReadFolder(string folderId);
@@ -41,10 +38,7 @@ namespace DalveRo
         string getLockingAccount(string id);
         void loadNewRepoFileInfo(string folderURN, RepositoryFile repoFile);
         void loadRepoFileInfo(RepositoryFile repoFile);
-        bool canModifyFolder(string folderId);
         void modifyFolder(string folderId, string op, params object[] args);
-        bool canDeleteFolder(string folderId);
-        void deleteFolder(string folderId);
 
         void doCheckIn(string id, Byte[] fileAsStream);
         void doCheckOut(string id);
@@ -62,9 +56,6 @@ namespace DalveRo
         void invalidPathResolutionCache(string folderId);
         void insertPathResolutionCacheEntry(string folderId, RepositoryNode repoNode);
         RepositoryNodeList searchFiles(Query query);
-        object getCompleteFile(object file);
-        object getCustomProperties(string id);
-        void work(bool isOnline);
 
         event EventHandler LoginFailed;
     }

@@ -49,9 +49,7 @@ namespace DalveRo.Tests
         public bool reconfigure(string url) { throw new NotSupportedException(); }
         public bool isInitialized() { throw new NotSupportedException(); }
         public void shutdown() { throw new NotSupportedException(); }
-        public bool login(string userName, string password, string optional) { throw new NotSupportedException(); }
         public void logoff() { throw new NotSupportedException(); }
-        public bool isLoggedIn(string urn) { throw new NotSupportedException(); }
         public bool ensureLoggedIn(string urn) { throw new NotSupportedException(); }
         /// <summary>
         /// An id with "?version=" names one version of a document (type 1); the rest is its latest
@@ -59,7 +57,6 @@ namespace DalveRo.Tests
         /// </summary>
         public string convertIdToLatest(string versionSpecificId) { return versionSpecificId.Split('?')[0]; }
         public int getIdType(string versionSpecificId) { return versionSpecificId.Contains("?version=") ? 1 : 0; }
-        public bool isLatestId(string versionSpecificId) { throw new NotSupportedException(); }
         public string getLatestSpecificId(string latestId) { throw new NotSupportedException(); }
         public bool canReadFolder(string folderId) { throw new NotSupportedException(); }
         public bool canCreateFolder(string containingFolderId) { throw new NotSupportedException(); }
@@ -74,10 +71,7 @@ namespace DalveRo.Tests
         public string getLockingAccount(string id) { throw new NotSupportedException(); }
         public void loadNewRepoFileInfo(string folderURN, RepositoryFile repoFile) { throw new NotSupportedException(); }
         public void loadRepoFileInfo(RepositoryFile repoFile) { throw new NotSupportedException(); }
-        public bool canModifyFolder(string folderId) { throw new NotSupportedException(); }
         public void modifyFolder(string folderId, string op, params object[] args) { throw new NotSupportedException(); }
-        public bool canDeleteFolder(string folderId) { throw new NotSupportedException(); }
-        public void deleteFolder(string folderId) { throw new NotSupportedException(); }
         public void doCheckIn(string id, byte[] fileAsStream)
         {
             if (getLockStatus(id) != -1) throw new ConnectorException("not checked out by me: " + id);
@@ -112,9 +106,6 @@ namespace DalveRo.Tests
         public void invalidPathResolutionCache(string folderId) { throw new NotSupportedException(); }
         public void insertPathResolutionCacheEntry(string folderId, RepositoryNode repoNode) { throw new NotSupportedException(); }
         public RepositoryNodeList searchFiles(Query query) { throw new NotSupportedException(); }
-        public object getCompleteFile(object file) { throw new NotSupportedException(); }
-        public object getCustomProperties(string id) { throw new NotSupportedException(); }
-        public void work(bool isOnline) { throw new NotSupportedException(); }
         public event EventHandler LoginFailed { add { } remove { } }
     }
 }
