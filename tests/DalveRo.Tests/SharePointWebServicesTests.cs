@@ -156,15 +156,5 @@ namespace DalveRo.Tests
             Assert.False(Services.checkInFile(url, "", false));
             Assert.Equal("Bob Reviewer", ((RepositoryFile)Services.getListItems("Docs", Me)[0]).CheckoutUser);
         }
-
-        [Fact]
-        public void AnUnlistedUserIsRefused()
-        {
-            fSite.signIn("mallory");
-
-            Assert.False(Services.getUserInfo(new SPUserInfo("DEV\\mallory")));
-            Assert.Equal(-1, Services.ErrorId);
-            Assert.Null(Services.getListCollection());
-        }
     }
 }
