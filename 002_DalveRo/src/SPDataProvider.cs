@@ -112,7 +112,8 @@ namespace DalveRo
 
     /// <summary>
     /// Always returns an empty string, even after showing an error. Clearing fInitialized makes the
-    /// next ensureLoggedIn build a new SPRepository for the new URL.
+    /// next ensureLoggedIn build a new SPRepository for the new URL; the old URL's cached listings
+    /// are dropped.
     /// </summary>
     public string configure(string privateData, string url, object objectFactory)
     {
@@ -126,6 +127,7 @@ namespace DalveRo
         
         SharePointWebServices.Instance.Url = fUrl;
         fInitialized = false;
+        fIdChildCache.Clear();
       }
       catch (Exception ex)
       {
@@ -199,7 +201,10 @@ namespace DalveRo
 
       fUserInfo = new SPUserInfo(userName);
       if (!fUserInfo.IsValid)
+      {
+        fUserInfo = null;
         return false;
+      }
 
       bool result = false;
       try
@@ -1042,13 +1047,13 @@ namespace DalveRo
       if (Module.Instance.Hooks != null)
         Module.Instance.Hooks.translateResourceId(folderId, out folderId);
 
+      if (folderId.StartsWith("/") && folderId.Length > 1)
+        folderId = folderId.Substring(1);
+
       // If we haven't cached anything for the target folder, we do not want to create
       // an entry that contains only the newly created repo node.
       if (!fIdChildCache.ContainsKey(folderId))
         return;
-
-      if (folderId.StartsWith("/") && folderId.Length > 1)
-        folderId = folderId.Substring(1);
 
       RepositoryNodeList repoNodeColl = fIdChildCache[folderId];
       for (int itemIndex = 0; itemIndex < repoNodeColl.Count; itemIndex++)

@@ -954,7 +954,7 @@ namespace DalveRo {
             // Records the split that worked, so later lookups under it skip the shallower splits.
             cacheSubsite(subsitePath.Subsite, subsitePath.Directory);
             // Success is reported only if the new folder can be listed afterwards.
-            RepositoryNodeList rnl = this.getListItems(folder, "");
+            RepositoryNodeList rnl = this.getListItems(sysPath, "");
             if (rnl != null) {
               return true;
             }
@@ -1157,6 +1157,8 @@ namespace DalveRo {
         // items.
         if (!String.IsNullOrEmpty(subsitePath) && String.IsNullOrEmpty(name)) {
           RepositoryNodeList subWebNodeList = getListCollection(subsitePath);
+          if (subWebNodeList == null)
+            return null;
           foreach (RepositoryNode node in subWebNodeList) {
             nodeList.add(node);
           }
@@ -1170,6 +1172,8 @@ namespace DalveRo {
         // Plain listing: no filter, sorted by file name ascending, current folder only, folders
         // included. userId is -1 because no current-user criterion is used.
         RepositoryNodeList rnl = searchListItems(subsitePath, name, username, -1, null, orderByList.ToArray(), false, false);
+        if (rnl == null)
+          return null;
         foreach (RepositoryNode node in rnl) {
           nodeList.add(node);
         }
@@ -1323,7 +1327,7 @@ namespace DalveRo {
 
           XmlNode vn = svc.GetVersions(file);
           if (isErrorResult(vn.OuterXml)) {
-            parseErrorResult(vn.OuterXml, out fErrorId, out fErrorMsg);
+            parseErrorResult(vn.OuterXml, out lastErrorId, out lastErrorMsg);
           }
           else {
             XmlNodeList nodes = vn.SelectNodes("//*[local-name()='result']");
@@ -1619,7 +1623,7 @@ namespace DalveRo {
             if (folderName.StartsWith("/")) {
               folderName = folderName.Substring(1);
             }
-            options = "<Folder>" + folderName + "</Folder>";
+            options = "<Folder>" + System.Security.SecurityElement.Escape(folderName) + "</Folder>";
             queryOptions.InnerXml = options;
           }
 

@@ -32,6 +32,10 @@ namespace DalveRo.Tests
 
             Assert.False(fProvider.login("DEV\\mallory", "any password", ""));
             Assert.Equal("", fProvider.UserName);
+
+            fProvider.login("DEV\\alice", "any password", "");
+            Assert.False(fProvider.login("", "any password", ""));
+            Assert.Equal("", fProvider.UserName);
         }
 
         [Fact]

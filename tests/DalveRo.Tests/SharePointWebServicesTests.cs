@@ -55,6 +55,7 @@ namespace DalveRo.Tests
             Assert.True(Services.createFolder("Docs/specs/drafts"));
 
             Assert.Equal("drafts/,spec-a.xml,spec-b.xml", names(Services.getListItems("Docs/specs", Me)));
+            Assert.True(Services.createFolder(fSite.Url + "/Docs/specs/final"));
         }
 
         [Fact]
