@@ -138,8 +138,14 @@ namespace DalveRo
             {
                 
                 AppDomain.CurrentDomain.AssemblyResolve += MyResolveEventHandler;
-                ZipService.Instance.ZipFiles(localFileList, zipFilePath);
-                AppDomain.CurrentDomain.AssemblyResolve -= MyResolveEventHandler;
+                try
+                {
+                    ZipService.Instance.ZipFiles(localFileList, zipFilePath);
+                }
+                finally
+                {
+                    AppDomain.CurrentDomain.AssemblyResolve -= MyResolveEventHandler;
+                }
                 
                 return true;
             }
@@ -325,7 +331,7 @@ namespace DalveRo
             }
             try
             {
-                using (var cacheStream = new FileStream(cacheFilePath, FileMode.OpenOrCreate, FileAccess.Write))
+                using (var cacheStream = new FileStream(cacheFilePath, FileMode.Create, FileAccess.Write))
                 {
                     if (cacheStream != null)
                     {

@@ -139,6 +139,7 @@ namespace DalveRo.UI.Controls
                     fFiles.Add(fFileView.SelectedItems[i] as RepoFile);
                 }
 
+                versionOperationReport = null;
                 RepoFileListOperationParams param = new RepoFileListOperationParams(fFiles);
                 RepoFileListOperation ro = new RepoFileListOperation(this.UndoCheckoutFilesHelper,
                         param);

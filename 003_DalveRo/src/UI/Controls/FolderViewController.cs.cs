@@ -410,6 +410,7 @@ namespace DalveRo.UI.Controls
                                           "DalveRo Author Enterprise", MessageBoxButton.YesNo, MessageBoxImage.Exclamation, MessageBoxResult.No);
             if (result == MessageBoxResult.Yes)
             {
+                versionOperationReport = null;
                 RepoFolderOperationParams repoParams = new RepoFolderOperationParams(fSelectedFolder);
                 RepoFolderOperation undoCheckoutOper = new RepoFolderOperation(new RepoFolderOperationDelegate(UndoCheckoutInFolderHelper), repoParams);
                 ProgressDialog progressDialog = new ProgressDialog(undoCheckoutOper);

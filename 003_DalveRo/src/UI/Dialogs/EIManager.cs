@@ -268,9 +268,11 @@ namespace DalveRo.UI.Dialogs
 
 						fileop.pTo = Marshal.StringToHGlobalUni(destPath + '\0');
 						Win32API.SHFileOperation(ref fileop);
+						Marshal.FreeHGlobal(fileop.pTo);
 					}
 				}
 
+				Marshal.FreeHGlobal(fileop.pFrom);
 				if (File.Exists(filePath))
 					File.Delete(filePath);
 

@@ -64,6 +64,8 @@ namespace DalveRo.UI.Dialogs
 					this.fsRootFolder.Text = sPath;
 				}
 			}
+			Marshal.FreeCoTaskMem(pathPtr);
+			Marshal.FreeCoTaskMem(pidlroot);
 		}
 
 		private void btOpenFile_Click(object sender, System.Windows.RoutedEventArgs e)
