@@ -320,7 +320,7 @@ namespace DalveRo
                     // A view request for a document that this user still has checked out and
                     // locked returns the working copy instead, so unsaved local edits are not
                     // hidden behind an older server copy.
-                    var viewOnlyRecord = fCacheManager.getRecordByLatestId(id, true);
+                    var viewOnlyRecord = fCacheManager.getRecordByLatestId(latestId, true);
                     if(viewOnlyRecord != null && viewOnlyRecord.IsCheckedOut && lockStatus == LOCK_STATUS_ME)
                     {
                         sResourceInfo = new ResourceInfo(viewOnlyRecord.SpecificId, viewOnlyRecord.LatestId, viewOnlyRecord.FilePath);
@@ -394,6 +394,13 @@ namespace DalveRo
                     // Opening for edit always checks out and fetches again through addFileToCache,
                     // even when a view-only copy is cached.
                     cacheRecord = addFileToCache(id, openForEdit, getLatest);
+                    if (cacheRecord == null)
+                    {
+                        // The failed fetch gives back the lock it took; a lock held before stays.
+                        if (lockStatus != LOCK_STATUS_ME)
+                            this.fDataProvider.doUndoCheckOut(id);
+                        throw new ConnectorException("Cannot fetch '" + id + "'");
+                    }
                     Module.log("opening for edit: " + cacheRecord.FilePath);
                     sResourceInfo = new ResourceInfo(cacheRecord.SpecificId, cacheRecord.LatestId, cacheRecord.FilePath);
                     return sResourceInfo;
@@ -470,6 +477,10 @@ namespace DalveRo
                         {
                             cacheRecord = addFileToCache(specificId, openForEdit, getLatest);
                         }
+                        if (cacheRecord == null)
+                        {
+                            throw new ConnectorException("Cannot fetch '" + id + "'");
+                        }
                         Module.log("we don't care about the latest and are passed a specific id: " +
                             cacheRecord.FilePath);
                         sResourceInfo = new ResourceInfo(cacheRecord.SpecificId, cacheRecord.LatestId, cacheRecord.FilePath);
@@ -480,6 +491,10 @@ namespace DalveRo
                         if (null == cacheRecord)
                         {
                             cacheRecord = addFileToCache(latestId, openForEdit, getLatest);
+                        }
+                        if (cacheRecord == null)
+                        {
+                            throw new ConnectorException("Cannot fetch '" + id + "'");
                         }
                         Module.log("we don't care about the latest and are passed a latest id: " + cacheRecord.FilePath);
                         sResourceInfo = new ResourceInfo(cacheRecord.SpecificId, cacheRecord.LatestId, cacheRecord.FilePath);

@@ -268,6 +268,7 @@ namespace DalveRo
             CreateRCDialog dialog = new CreateRCDialog(creationParams);
             if (dialog.IsLoadingFailed)
             {
+                dialog.Dispose();
                 return null;
             }
 
@@ -315,11 +316,11 @@ namespace DalveRo
                 UIService.Instance.postWPFDialog();                
             }
 
-            // Result is read even when the operation failed. The import then returns an empty id,
-            // and that id is still associated with the path before Succeeded is checked.
+            // A failed import leaves the id empty, and an empty id is not associated with the path.
             String docId = (String)(op.Result);
 
-            Module.Instance.LinkValueConverter.associateIdWithAbsolutePath(
+            if (!String.IsNullOrEmpty(docId))
+                Module.Instance.LinkValueConverter.associateIdWithAbsolutePath(
                     docId, result.FileRepoPath);
 
             // The new file is recorded in the path-resolution cache and the memento map, so
@@ -410,6 +411,7 @@ namespace DalveRo
                 = new TemplateBrowser(Module.Instance.TemplateLocation);
             if (templateBrowser.IsLoadingFailed)
             {
+                templateBrowser.Dispose();
                 return null;
             }
             try
@@ -710,6 +712,8 @@ namespace DalveRo
                 {
                     monitor.setErrors(new string[] { e.Message });
                 }
+                // Rethrown so the operation, and so the version operation, counts as failed.
+                throw;
             }
         }
 
@@ -730,6 +734,8 @@ namespace DalveRo
                 {
                     monitor.setErrors(new string[] { e.Message });
                 }
+                // Rethrown so the operation, and so the version operation, counts as failed.
+                throw;
             }
         }
 
@@ -750,6 +756,8 @@ namespace DalveRo
                 {
                     monitor.setErrors(new string[] { e.Message });
                 }
+                // Rethrown so the operation, and so the version operation, counts as failed.
+                throw;
             }
         }
 
@@ -812,7 +820,7 @@ namespace DalveRo
                 UIService.Instance.postWPFDialog();    
             }
 
-            return true;
+            return op.Succeeded;
         }
 
         #endregion
@@ -1057,11 +1065,10 @@ namespace DalveRo
             ResourceId resId = new ResourceId(resourceId);
             resourceId = resId.id;
 
-            // With keepLock, the check-in is followed by a fresh check-out, and the returned
-            // success reflects only that second step. If the check-in reported failure, the
-            // check-out still runs.
+            // With keepLock, a check-in that succeeded is followed by a fresh check-out, and the
+            // returned success reflects that second step.
             bool res = doVersionOp(resourceId, VersionOpType.CheckIn);
-		    if(keepLock)
+		    if(res && keepLock)
 		    {
                 res = doVersionOp(resourceId, VersionOpType.CheckOut);
 		    }
@@ -1146,9 +1153,9 @@ namespace DalveRo
             ResourceId resId = new ResourceId(resourceId);
             resourceId = resId.id;
 
-            if (ensureDataProviderLoggedIn(resourceId))
+            if (!ensureDataProviderLoggedIn(resourceId) || doGetFileFromCache(resourceId, false, getLatest) == null)
             {                
-                doGetFileFromCache(resourceId, false, getLatest);
+                return string.Empty;
             }
                 
             return resourceId + resId.DITAId;
@@ -1548,7 +1555,8 @@ namespace DalveRo
                                 {
                                     // If the browser fails to load, an empty selection is
                                     // returned. This exits before the try, so the dialog is
-                                    // neither pre/post-wrapped nor disposed.
+                                    // not pre/post-wrapped, only disposed.
+                                    browser.Dispose();
                                     return core.createSelectionBasicResult(null, documents);
                                 }
                                 try
@@ -1642,6 +1650,7 @@ namespace DalveRo
                 DocumentProperties docProperties = new DocumentProperties(fi);
                 if (docProperties.IsLoadingFailed)
                 {
+                    docProperties.Dispose();
                     throw new ConnectorException("SimpleConnector.showDocumentProperties: loading failed for resourceId=" + resourceId);
                 }
 
@@ -1850,9 +1859,9 @@ namespace DalveRo
             Module.DebugConnectorOnly(String.Format(
                     "SimpleConnector.lastErrorExplanation languageTag:{0}", languageTag));
 
-            // The explanation is taken from Module's last error only once. After that the stored
-            // value is returned until it is replaced.
-            if (LastErrorExplanation == null)
+            // The explanation is taken from Module's last error when none is stored yet or a new
+            // error is pending; otherwise the stored value is returned again.
+            if (LastErrorExplanation == null || Module.Instance.HasError)
             {
                 LastErrorExplanation = Module.Instance.LastError;
             }
@@ -1869,11 +1878,12 @@ namespace DalveRo
             {
                 UIService.Instance.preWPFDialog(dialog);
                 // ShowDialog's nullable bool is returned as the result object. Exceptions are
-                // swallowed and give null.
+                // logged and give null.
                 return dialog.ShowDialog();
             }
             catch(Exception e)
             {
+                Module.logException(e);
             }
             finally
             {

@@ -21,7 +21,7 @@ namespace DalveRo {
 				}
 			}
 
-			if (!Directory.Exists(dirPath)) return;
+			if (!string.IsNullOrEmpty(dirPath) && !Directory.Exists(dirPath)) return;
 
 			fFilePath = filePath;
 		}

@@ -22,34 +22,36 @@ namespace DalveRo
         /// </summary>
         public bool ZipFiles(ArrayList filesToZip, string zipFilePath)
         {
-            ZipOutputStream s = new ZipOutputStream(File.Create(zipFilePath));
-
-            s.SetLevel(9); // 0 - store only to 9 - means best compression
-
-            foreach (string file in filesToZip)
+            using (ZipOutputStream s = new ZipOutputStream(File.Create(zipFilePath)))
             {
-                // Entries ending in a slash are skipped, as are paths that do not exist on disk.
-                if (!file.EndsWith(@"/") && File.Exists(file))
+                s.SetLevel(9); // 0 - store only to 9 - means best compression
+
+                foreach (string file in filesToZip)
                 {
-                    // Strips the parent directory and its separator, e.g. C:\a\b.xml becomes
-                    // b.xml.
-                    ZipEntry entry = new ZipEntry(file.Remove(0, Directory.GetParent(file).ToString().Length + 1));
-                    s.PutNextEntry(entry);
+                    // Entries ending in a slash are skipped, as are paths that do not exist on disk.
+                    if (!file.EndsWith(@"/") && File.Exists(file))
+                    {
+                        // Only the file name is kept, e.g. C:\a\b.xml becomes b.xml.
+                        ZipEntry entry = new ZipEntry(Path.GetFileName(file));
+                        s.PutNextEntry(entry);
 
-                    FileStream fs = File.OpenRead(file);
-                    // Reads the whole file into memory in one buffer, so the size is bounded by
-                    // available memory.
-                    byte[] buffer = new byte[fs.Length];
-                    fs.Read(buffer, 0, buffer.Length);
-                    s.Write(buffer, 0, buffer.Length);
-                    fs.Close();
+                        using (FileStream fs = File.OpenRead(file))
+                        {
+                            // Reads the whole file into memory in one buffer, so the size is bounded by
+                            // available memory.
+                            byte[] buffer = new byte[fs.Length];
+                            fs.Read(buffer, 0, buffer.Length);
+                            s.Write(buffer, 0, buffer.Length);
+                            fs.Close();
+                        }
+                    }
                 }
-            }
 
-            // Finish writes the archive's central directory; without it the archive cannot be
-            // read.
-            s.Finish();
-            s.Close();
+                // Finish writes the archive's central directory; without it the archive cannot be
+                // read.
+                s.Finish();
+                s.Close();
+            }
 
             return true;
         }

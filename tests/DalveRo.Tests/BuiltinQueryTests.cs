@@ -47,6 +47,10 @@ namespace DalveRo.Tests
 
             Assert.Equal("And(Or(FileLeafRef BeginsWith 'spec', Created Eq '2026-01-02', Modified Lt '2026-03-04'), "
                 + "And(Author Eq @me, Editor Neq @me, CheckoutUser IsNull))", describe(query.Criterion));
+            Module.Instance.LoginInfo = new LoginInfo("alice", "", "");
+            query.CheckedOut = true;
+            query.NotClassified = true;
+            Assert.Contains("(([IsReserved] = True) AND ([ClassificationStatus] = 3))", query.toSql()[0]);
         }
 
         [Fact]

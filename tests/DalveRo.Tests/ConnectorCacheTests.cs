@@ -76,6 +76,26 @@ namespace DalveRo.Tests
         }
 
         [Fact]
+        public void ABackupKeepsTheNameOfAFileGivenByARelativePath()
+        {
+            string relative = Guid.NewGuid().ToString("N") + ".xml";
+            File.WriteAllText(relative, "draft");
+            try
+            {
+                ZipService.Instance.ZipFiles(new ArrayList { relative }, fRoot + "backup.zip");
+            }
+            finally
+            {
+                File.Delete(relative);
+            }
+
+            using (ZipArchive archive = ZipFile.OpenRead(fRoot + "backup.zip"))
+            {
+                Assert.Equal(relative, Assert.Single(archive.Entries).Name);
+            }
+        }
+
+        [Fact]
         public void LookupsKeepViewAndEditCopiesApartByLatestAndSpecificId()
         {
             CacheManager manager = userCacheManager();

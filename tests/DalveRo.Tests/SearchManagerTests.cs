@@ -36,6 +36,12 @@ namespace DalveRo.Tests
 
             Assert.Equal(File.ReadAllText(first), File.ReadAllText(second));
             Assert.Contains("<file-name operator=\"startswith\">spec</file-name>", File.ReadAllText(second));
+
+            // A search loaded without a query is saved back as it was.
+            File.WriteAllText(first, "<searches><search id='s3'><name>Draft</name></search></searches>");
+            reloaded.load(first);
+            reloaded.save(second, false);
+            Assert.Contains("<search id=\"s3\"><name>Draft</name><max-results>0</max-results></search>", File.ReadAllText(second));
         }
 
         [Fact]

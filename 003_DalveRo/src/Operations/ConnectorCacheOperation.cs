@@ -28,7 +28,16 @@ namespace DalveRo.Operations
         {
             Module.log("ConnectorCacheOperation.finishOperation");
             this.Succeeded = true;
-            fOp.EndInvoke(ar);
+            try
+            {
+                fOp.EndInvoke(ar);
+            }
+            catch (Exception e)
+            {
+                // An exception from the delegate fails the operation and is shown as its error.
+                this.Succeeded = false;
+                this.Monitor.setErrors(new string[] { e.Message });
+            }
             this.Monitor.complete();
         }
     }

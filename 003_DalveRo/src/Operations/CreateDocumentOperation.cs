@@ -50,7 +50,16 @@ namespace DalveRo.Operations
         {
             Module.log("CreateDocumentOperation.finishOperation");
             this.Succeeded = true;
-            this.Result = fOp.EndInvoke(ar);
+            try
+            {
+                this.Result = fOp.EndInvoke(ar);
+            }
+            catch (Exception e)
+            {
+                // An exception from the delegate fails the operation and is shown as its error.
+                this.Succeeded = false;
+                this.Monitor.setErrors(new string[] { e.Message });
+            }
             this.Monitor.complete();
         }
     }

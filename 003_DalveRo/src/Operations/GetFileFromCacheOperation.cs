@@ -29,11 +29,19 @@ namespace DalveRo.Operations
 
         private void finishOperation(System.IAsyncResult ar)
         {
-            // Runs on a thread-pool thread; an exception from EndInvoke skips complete(), leaving
-            // Succeeded already true.
+            // Runs on a thread-pool thread.
             Module.log("GetFileFromCacheOperation.finishOperation");
             this.Succeeded = true;
-            this.Result = fOp.EndInvoke(ar);
+            try
+            {
+                this.Result = fOp.EndInvoke(ar);
+            }
+            catch (Exception e)
+            {
+                // An exception from the delegate fails the operation and is shown as its error.
+                this.Succeeded = false;
+                this.Monitor.setErrors(new string[] { e.Message });
+            }
             this.Monitor.complete();
         }
     }

@@ -69,10 +69,17 @@ namespace DalveRo.Operations
         private void finishOperation(IAsyncResult ar)
         {
             Module.log("ImportDocumentOperation.finishOperation");
-            // Succeeded is set before EndInvoke, so it is already true if EndInvoke rethrows an
-            // exception from the delegate.
             Succeeded = true;
-            Result = fOp.EndInvoke(ar);
+            try
+            {
+                Result = fOp.EndInvoke(ar);
+            }
+            catch (Exception e)
+            {
+                // An exception from the delegate fails the operation and is shown as its error.
+                Succeeded = false;
+                Monitor.setErrors(new string[] { e.Message });
+            }
             // Runs on the worker thread, not the UI thread.
             Monitor.complete();
         }

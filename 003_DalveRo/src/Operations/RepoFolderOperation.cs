@@ -38,10 +38,17 @@ namespace DalveRo.Operations
         {
             Module.log(new object[] { "RepoFolderOperationDelegate.finishOperation" });
 
-            // Succeeded is set before EndInvoke, so it is true even when EndInvoke rethrows an
-            // exception from the delegate.
             this.Succeeded = true;
-            fOp.EndInvoke(ar);
+            try
+            {
+                fOp.EndInvoke(ar);
+            }
+            catch (Exception e)
+            {
+                // An exception from the delegate fails the operation and is shown as its error.
+                this.Succeeded = false;
+                this.Monitor.setErrors(new string[] { e.Message });
+            }
             this.Monitor.complete();
         }
 

@@ -43,7 +43,16 @@ namespace DalveRo.Operations
         {
             Module.log("VersionOpOperation.finishOperation");
             this.Succeeded = true;
-            fOp.EndInvoke(ar);
+            try
+            {
+                fOp.EndInvoke(ar);
+            }
+            catch (Exception e)
+            {
+                // An exception from the delegate fails the operation and is shown as its error.
+                this.Succeeded = false;
+                this.Monitor.setErrors(new string[] { e.Message });
+            }
             this.Monitor.complete();
         }
     }

@@ -371,8 +371,6 @@ namespace DalveRo.Search
                 {
                     if (!String.IsNullOrEmpty(customCondition))
                     {
-                        // Options are joined with the custom criteria operator as well, so
-                        // choosing Or also turns the options into alternatives.
                         customCondition += this.CustromCriteriaOperator == AndOrOperator.And ? " AND " : " OR ";
                         parenthesis = true;
                     }
@@ -415,7 +413,8 @@ namespace DalveRo.Search
                 {
                     if (!String.IsNullOrEmpty(optionCondition))
                     {
-                        optionCondition += this.CustromCriteriaOperator == AndOrOperator.And ? " AND " : " OR ";
+                        // Options are always joined by AND, as in the Criterion tree.
+                        optionCondition += " AND ";
                         parenthesis = true;
                     }
 

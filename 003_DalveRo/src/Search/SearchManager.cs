@@ -275,7 +275,8 @@ namespace DalveRo.Search
 
         /// <summary>
         /// Writes the layout that load reads: searches, then search with an id attribute, then
-        /// name, max-results and query.
+        /// name, max-results, the created and modified fields that are set, and query. A search
+        /// without a query is written without one.
         /// </summary>
         private void saveSearchedToFile(string fileFullName)
         {
@@ -298,6 +299,20 @@ namespace DalveRo.Search
                     xmlTextWriter.WriteElementString("name", si.Name);
 
                     xmlTextWriter.WriteElementString("max-results", si.MaxResults.ToString());
+                    if (si.CreatedBy != null)
+                        xmlTextWriter.WriteElementString("created-by", si.CreatedBy);
+                    if (si.CreatedDate != DateTime.MinValue)
+                        xmlTextWriter.WriteElementString("created-date", si.CreatedDate.ToString());
+                    if (si.ModifiedBy != null)
+                        xmlTextWriter.WriteElementString("modified-by", si.ModifiedBy);
+                    if (si.ModifiedDate != DateTime.MinValue)
+                        xmlTextWriter.WriteElementString("modified-date", si.ModifiedDate.ToString());
+                    if (si.Query == null)
+                    {
+                        // Ends search.
+                        xmlTextWriter.WriteEndElement();
+                        continue;
+                    }
                     xmlTextWriter.WriteStartElement("query");
                     // Any query that is not a BuiltinQuery is written with type "sql".
                     xmlTextWriter.WriteAttributeString("type", ((si.Query as BuiltinQuery) != null)

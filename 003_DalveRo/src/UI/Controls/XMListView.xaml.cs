@@ -69,7 +69,12 @@ namespace DalveRo.UI.Controls
             }
             SetRectangleVisibility();
             // Handlers are attached after the initial sync, so setting the starting values raises
-            // no scroll requests back into the viewer.
+            // no scroll requests back into the viewer. Those of an earlier Loaded are detached
+            // first, so a control loaded again holds one of each.
+            fScrollBar.Scroll -= new ScrollEventHandler(myScrollBar_Scroll);
+            fScrollViewer.ScrollChanged -= new ScrollChangedEventHandler(scrollViewer_ScrollChanged);
+            fScrollViewVerticalScrollBar.IsEnabledChanged -= new DependencyPropertyChangedEventHandler(scrollViewVerticalScrollBar_IsEnabledChanged);
+            fScrollViewHorizontalScrollBar.IsEnabledChanged -= new DependencyPropertyChangedEventHandler(scrollViewHorizontalScrollBar_IsEnabledChanged);
             fScrollBar.Scroll += new ScrollEventHandler(myScrollBar_Scroll);
             fScrollViewer.ScrollChanged += new ScrollChangedEventHandler(scrollViewer_ScrollChanged);
             fScrollViewVerticalScrollBar.IsEnabledChanged += new DependencyPropertyChangedEventHandler(scrollViewVerticalScrollBar_IsEnabledChanged);

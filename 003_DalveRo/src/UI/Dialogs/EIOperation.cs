@@ -27,7 +27,16 @@ namespace DalveRo.UI.Dialogs
             Module.log(new object[] { "EIOperation.finishOperation" });
 
             this.Succeeded = true;
-            this.Result = fOp.EndInvoke(ar);
+            try
+            {
+                this.Result = fOp.EndInvoke(ar);
+            }
+            catch (Exception e)
+            {
+                // An exception from the delegate fails the operation and is shown as its error.
+                this.Succeeded = false;
+                this.Monitor.setErrors(new string[] { e.Message });
+            }
             Monitor.complete();
             // The monitor is released after completion, so a later doWork call must supply a new
             // one.

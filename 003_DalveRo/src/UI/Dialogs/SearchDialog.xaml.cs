@@ -50,6 +50,7 @@ namespace DalveRo.UI.Dialogs
 
                 
                 tbStartFolder.Text = search.StartFolder;
+                cbSearchSubFolders.IsChecked = search.Recursive;
                 // If the operator is neither And nor Or, both radio buttons end up unchecked.
                 rbSearchAll.IsChecked = search.CustromCriteriaOperator == AndOrOperator.And;
                 rbSearchAny.IsChecked = search.CustromCriteriaOperator == AndOrOperator.Or;

@@ -58,6 +58,7 @@ namespace DalveRo.UI.Dialogs
             // Without a valid login nothing runs and the user is not logged off.
             if (Module.Instance.DataProvider.ensureLoggedIn(Module.Instance.DataProvider.RepositoryUrl))
             {
+                versionOperationReport = null;
                 var operation = new DalveRo.Operations.ConnectorCacheOperation(CheckInAllFilesHelper);
                 var dlg = new ProgressDialog(operation);
                 dlg.Height = 80;
@@ -80,9 +81,10 @@ namespace DalveRo.UI.Dialogs
                 cancelSwitchUser = !continueSwitchUser;
                 if (continueSwitchUser)
                 {
-                    // On partial failure the cache is emptied with the flag set, matching the
-                    // discard path that returns a backup archive folder.
-                    Module.Instance.ConnectorCache.emptyCache(!allVersionOperationSuccess);
+                    // On partial failure, or when the operation itself failed, the cache is emptied
+                    // with the flag set, matching the discard path that returns a backup archive
+                    // folder.
+                    Module.Instance.ConnectorCache.emptyCache(!allVersionOperationSuccess || !operation.Succeeded);
                     this.ClearLastLoginUsername();
                 }
 
@@ -116,6 +118,7 @@ namespace DalveRo.UI.Dialogs
 
             if (Module.Instance.DataProvider.ensureLoggedIn(Module.Instance.DataProvider.RepositoryUrl))
             {
+                versionOperationReport = null;
                 var operation = new DalveRo.Operations.ConnectorCacheOperation(UndoCheckoutAllFilesHelper);
                 var dlg = new ProgressDialog(operation);
                 dlg.Height = 80;
@@ -134,7 +137,7 @@ namespace DalveRo.UI.Dialogs
                 cancelSwitchUser = !continueSwitchUser;
                 if (continueSwitchUser)
                 {
-                    Module.Instance.ConnectorCache.emptyCache(!allVersionOperationSuccess);
+                    Module.Instance.ConnectorCache.emptyCache(!allVersionOperationSuccess || !operation.Succeeded);
                     this.ClearLastLoginUsername();
                 }
                 

@@ -9,10 +9,7 @@ namespace DalveRo.UI.Controls.Converters
     /// </summary>
     internal sealed class ZeroToHiddenConverter : IValueConverter
     {
-        /// <summary>
-        /// The exposed instance is a StringToBoolConverter, not this converter type.
-        /// </summary>
-        public static readonly StringToBoolConverter Instance = new StringToBoolConverter();
+        public static readonly ZeroToHiddenConverter Instance = new ZeroToHiddenConverter();
 
         public ZeroToHiddenConverter()
         {
